@@ -32,6 +32,14 @@ namespace Seltaro.Drivers {
 			this.Dispose ();
 		}
 
+		public bool Load () {
+			return this.LoadDeviceDriver ();
+		}
+
+		public bool Open () {
+			return this.OpenDevice ();
+		}
+
 		/// <summary>
 		/// Activates device driver.
 		/// </summary>

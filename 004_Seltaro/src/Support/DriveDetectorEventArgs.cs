@@ -1,0 +1,8 @@
+using System;
+
+namespace Seltaro.Support
+{
+    public class DriveDetectorEventArgs : EventArgs
+    {
+    }
+}
