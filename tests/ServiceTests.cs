@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Seltaro.Ancillary;
 using Seltaro.Drivers;
 using Seltaro.drivers.Win32;
 using Service;
@@ -12,7 +13,7 @@ namespace Tests
 {
     public class ServiceTests
     {
-        private static readonly string Drivers = AppDomain.CurrentDomain.BaseDirectory + "/OTFE/" + (Environment.Is64BitOperatingSystem ? "amd64/" : "x86/");
+        private static readonly string Drivers = AppDomain.CurrentDomain.BaseDirectory + "/OTFE/" + (PlatformUtils.Is64Bit() ? "amd64/" : "x86/");
 
         private static string Start()
         {
