@@ -56,6 +56,8 @@ namespace Tests
             driver.Dispose();
             Assert.False(ServiceInstaller.ServiceIsInstalled("freeotfe"));
             Assert.True(driver.Load());
+            Assert.False(new FreeOTFEDriver(Drivers + "freeotfe.sys").Load());
+            Assert.True(ServiceInstaller.ServiceIsInstalled("freeotfe"));
             driver.Dispose();
         }
     }

@@ -23,8 +23,9 @@ namespace Seltaro.Dongle
             // escaped so it stays inside the WQL string literal.
             string letter = drive[0].ToString().ToUpper().Replace("\\", "\\\\").Replace("'", "\\'");
             // Win32_LogicalDisk DeviceID is the letter followed by a colon, such as "E:".
-            ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk WHERE DeviceID='" + letter + ":'");
-            foreach (ManagementObject queryObj in search.Get())
+            using ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk WHERE DeviceID='" + letter + ":'");
+            using ManagementObjectCollection results = search.Get();
+            foreach (ManagementObject queryObj in results)
             {
                 foreach (ManagementObject mgntObjDisk in queryObj.GetRelated("Win32_DiskPartition"))
                 {
@@ -45,8 +46,9 @@ namespace Seltaro.Dongle
 
         public static char GetDeviceDriveLetter(string serial, string vendor)
         {
-            ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive WHERE InterfaceType='USB'");
-            foreach (ManagementObject queryObj in search.Get())
+            using ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive WHERE InterfaceType='USB'");
+            using ManagementObjectCollection results = search.Get();
+            foreach (ManagementObject queryObj in results)
             {
                 string pnp = (string)queryObj["PNPDeviceID"];
                 string[] pnps = pnp.Split('&');
@@ -74,8 +76,9 @@ namespace Seltaro.Dongle
         public static IList<DeviceInformation> GetConnectedDevices()
         {
             List<DeviceInformation> devices = new List<DeviceInformation>();
-            ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive WHERE InterfaceType='USB'");
-            foreach (ManagementObject queryObj in search.Get())
+            using ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive WHERE InterfaceType='USB'");
+            using ManagementObjectCollection results = search.Get();
+            foreach (ManagementObject queryObj in results)
             {
                 string pnp = (string)queryObj["PNPDeviceID"];
                 string[] pnps = pnp.Split('&');

@@ -56,8 +56,8 @@ namespace Seltaro.Drivers {
 		/// </summary>
 		/// <returns>True if succesed.</returns>
 		internal bool OpenDevice () {
-			// An open handle is reused; a null or closed one is reopened.
-			if (this._fileHandle == null || this._fileHandle.IsClosed) {
+			// An open handle is reused; a null, closed or invalid one is reopened.
+			if (this._fileHandle == null || this._fileHandle.IsClosed || this._fileHandle.IsInvalid) {
 				this._fileHandle = Methods.CreateFile (
 						@"\\.\" + this._driverName,
 						EFileAccess.GenericAll,
@@ -101,16 +101,17 @@ namespace Seltaro.Drivers {
 		}
 
 		private static Boolean StartDriver (string driverName, string exePath) {
+			Boolean installed = ServiceInstaller.ServiceIsInstalled (driverName);
 			try {
 				// An installed service is only started, so exePath is used only when the service
 				// is first installed.
-				if (ServiceInstaller.ServiceIsInstalled (driverName))
+				if (installed)
 					ServiceInstaller.StartService (driverName);
 				else
 					ServiceInstaller.InstallAndStart (driverName, driverName, exePath);
 			} catch (Exception) {
-				// On failure, remove a driver service left installed
-				if (ServiceInstaller.ServiceIsInstalled (driverName))
+				// On failure, remove a driver service that this call installed
+				if (!installed && ServiceInstaller.ServiceIsInstalled (driverName))
 					RemoveDriver (driverName);
 				// Any exception from install or start is reported as false, not rethrown.
 				return false;

@@ -29,7 +29,7 @@ namespace System.Management
                 && (o.ClassName == "Win32_DiskPartition") != (ClassName == "Win32_DiskPartition")));
     }
 
-    public class ManagementObjectCollection
+    public class ManagementObjectCollection : IDisposable
     {
         private readonly List<ManagementObject> _objects;
 
@@ -39,6 +39,10 @@ namespace System.Management
         }
 
         public ManagementObjectEnumerator GetEnumerator() => new ManagementObjectEnumerator(_objects.GetEnumerator());
+
+        public void Dispose()
+        {
+        }
 
         public class ManagementObjectEnumerator : IDisposable
         {
@@ -59,7 +63,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly Match _query;
 
@@ -76,6 +80,10 @@ namespace System.Management
             return new ManagementObjectCollection(All().Where(o => o.ClassName == _query.Groups[1].Value
                 && o.Properties.TryGetValue(_query.Groups[2].Value, out object found)
                 && string.Equals((string)found, value, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        public void Dispose()
+        {
         }
 
         internal static IEnumerable<ManagementObject> All()
