@@ -27,9 +27,9 @@ namespace Seltaro.Dongle
             using ManagementObjectCollection results = search.Get();
             foreach (ManagementObject queryObj in results)
             {
-                foreach (ManagementObject mgntObjDisk in queryObj.GetRelated("Win32_DiskPartition"))
+                foreach (ManagementObject partition in queryObj.GetRelated("Win32_DiskPartition"))
                 {
-                    foreach (ManagementBaseObject driveObj in mgntObjDisk.GetRelated("Win32_DiskDrive"))
+                    foreach (ManagementBaseObject driveObj in partition.GetRelated("Win32_DiskDrive"))
                     {
                         string pnp = (string)driveObj["PNPDeviceID"];
                         string[] pnps = pnp.Split('&');
@@ -52,19 +52,18 @@ namespace Seltaro.Dongle
             {
                 string pnp = (string)queryObj["PNPDeviceID"];
                 string[] pnps = pnp.Split('&');
-                string xserial = pnps[3].Remove(0, pnps[3].IndexOf('\\') + 1);
+                string driveSerial = pnps[3].Remove(0, pnps[3].IndexOf('\\') + 1);
                 // Both the serial and the vendor must match before the drive's partitions are
                 // searched.
-                if (xserial.CompareTo(serial) == 0 && pnps[1].CompareTo(vendor)==0)
+                if (driveSerial.CompareTo(serial) == 0 && pnps[1].CompareTo(vendor)==0)
                 {
-                    foreach (ManagementObject mgntObjDisk in queryObj.GetRelated("Win32_DiskPartition"))
+                    foreach (ManagementObject partition in queryObj.GetRelated("Win32_DiskPartition"))
                     {
-                        foreach (ManagementObject mgntObjLog in mgntObjDisk.GetRelated("Win32_LogicalDisk"))
+                        foreach (ManagementObject mgntObjLog in partition.GetRelated("Win32_LogicalDisk"))
                         {
                             // DeviceID starts with the drive letter, so its first character is
                             // returned.
-                            char letter = ((string)mgntObjLog["DeviceID"])[0];
-                            return letter;
+                            return ((string)mgntObjLog["DeviceID"])[0];
                         }
                     }
                 }
