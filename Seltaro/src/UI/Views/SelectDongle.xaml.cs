@@ -34,10 +34,10 @@ namespace Seltaro.UI.Views
                 OnOk(null, null);
             };
 
-            var enterCommand = new KeyGesture(Key.Enter);
+            var enterGesture = new KeyGesture(Key.Enter);
             // Pressing Enter anywhere in the window runs the bind command rather than clicking a
             // button.
-            var binding = new InputBinding(model.BindDongleCommand, enterCommand);
+            var binding = new InputBinding(model.BindDongleCommand, enterGesture);
             InputBindings.Add(binding);
             InvalidateVisual();
         }
